@@ -236,7 +236,7 @@ namespace UnityEngine {
 		public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
 		public override string ToString() {
-			return FormattableString.Invariant($"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})");
+			return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
 		}
 	}
 
@@ -343,16 +343,12 @@ namespace UnityEngine {
 		}
 
 		public static void LoadLevel(string name) {
-			LoadLevel(levels.FindIndex(l => l.Key == name), name);
+			LoadLevel(levels.FindIndex(l => l.Key == name));
 		}
 
 		public static void LoadLevel(int index) {
-			LoadLevel(index, "#" + index);
-		}
-
-		static void LoadLevel(int index, string name) {
 			if (index < 0 || index >= levels.Count) {
-				Debug.Log("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+				Debug.Log("The level couldn't be loaded because it has not been added to the build settings.");
 			} else {
 				levelToLoad = index;
 			}
