@@ -48,7 +48,7 @@ public class EnemyScript : MonoBehaviour {
 		
 		// Runs once per full swing cycle, so the clip plays every 0.5 s.
 		if(gameManager != null && isEffectOn) {
-			AudioSource.PlayClipAtPoint(gameManager.playerFootStep, transform.position);
+			AudioSource.PlayClipAtPoint(gameManager.enemyFootStep, transform.position);
 		}
 	}
 
@@ -81,8 +81,6 @@ public class EnemyScript : MonoBehaviour {
 		animTime = 0.25f;
 		animState = AnimationState.Idle;
 		gameManager = FindObjectOfType<GameManager>();
-		OnAnimationForward();
-		OnMoveAndTurnStart();
 		
 		if(PlayerPrefs.GetInt("IsEffectOn", 1) == 1) {
 			isEffectOn = true;
@@ -90,5 +88,7 @@ public class EnemyScript : MonoBehaviour {
 			isEffectOn = false;
 		}
 		
+		OnAnimationForward();
+		OnMoveAndTurnStart();
 	}
 }
