@@ -264,15 +264,13 @@ namespace UnityEngine {
 	public class AudioSource : Component {
 		public AudioClip clip;
 		public float volume = 1;
-		public bool isPlaying;
 
 		public void Play() {
-			isPlaying = true;
 			Debug.Log("Sound: " + clip.name + " at volume " + volume);
 		}
 
 		public void Stop() {
-			isPlaying = false;
+			Debug.Log("Sound stopped: " + clip.name);
 		}
 
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) {
