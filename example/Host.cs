@@ -118,13 +118,14 @@ public static class Host {
 	// joystick stays enabled.
 	public static void Move(Vector3 offset) {
 		GameObject player = GameObject.Find("Player");
-		GameObject joystick = GameObject.Find("StaticJoystick") ?? GameObject.Find("DynamicJoystick");
-		if (player == null || joystick == null || !joystick.GetComponent<EasyJoystick>().enable) {
+		GameObject joystickObject = GameObject.Find("StaticJoystick") ?? GameObject.Find("DynamicJoystick");
+		EasyJoystick joystick = joystickObject == null ? null : joystickObject.GetComponent<EasyJoystick>();
+		if (player == null || joystick == null || !joystick.enable) {
 			Console.WriteLine("The joystick is disabled: nothing moves.");
 			return;
 		}
 		float step = 5 * Time.deltaTime;
-		for (float left = offset.magnitude; left > 0 && joystick && joystick.GetComponent<EasyJoystick>().enable; left -= step) {
+		for (float left = offset.magnitude; left > 0 && joystick && joystick.enable; left -= step) {
 			player.transform.position = player.transform.position + offset * (Math.Min(step, left) / offset.magnitude);
 			Engine.Frame();
 		}
@@ -153,20 +154,16 @@ public static class Host {
 		}
 	}
 
-	static GameObject Shown(string objectName) {
-		return GameObject.Find(objectName);
-	}
-
 	public static void Show() {
 		Console.WriteLine("Scene " + Application.loadedLevelName + ", fade " + iTween.CameraFadeAmount.ToString("0.00") + ", saved Level " + PlayerPrefs.GetInt("Level"));
-		if (Shown("GUIRoot") == null) {
+		if (GameObject.Find("GUIRoot") == null) {
 			return;
 		}
 		string[] texts = { "LevelText", "TimerText", "BestLapText" }, parts = { "Failed", "Succeed", "SubmitScore", "GooglePlusPopup", "StaticJoystick", "DynamicJoystick" };
-		Console.WriteLine(string.Join(" | ", texts.Select(t => Shown(t).GetComponent<TextMesh>().text)) + ", timer in " + Shown("TimerText").renderer.material.color);
-		Console.WriteLine("Shown: " + string.Join(", ", parts.Where(part => Shown(part) != null)));
-		Console.WriteLine("Player " + Shown("Player").transform.position + ", camera " + Camera.main.transform.position + ", enemy " + Shown("Enemy").transform.position
-		                  + ", guard " + Shown("Guard").GetComponentInChildren<FOV2DVisionCone>().status + ", laser " + (Shown("Laser").renderer.isVisible ? "shown" : "hidden"));
+		Console.WriteLine(string.Join(" | ", texts.Select(t => GameObject.Find(t).GetComponent<TextMesh>().text)) + ", timer in " + GameObject.Find("TimerText").renderer.material.color);
+		Console.WriteLine("Shown: " + string.Join(", ", parts.Where(part => GameObject.Find(part) != null)));
+		Console.WriteLine("Player " + GameObject.Find("Player").transform.position + ", camera " + Camera.main.transform.position + ", enemy " + GameObject.Find("Enemy").transform.position
+		                  + ", guard " + GameObject.Find("Guard").GetComponentInChildren<FOV2DVisionCone>().status + ", laser " + (GameObject.Find("Laser").renderer.isVisible ? "shown" : "hidden"));
 	}
 
 	public static void Execute(string line) {

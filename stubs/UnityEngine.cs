@@ -50,7 +50,6 @@ namespace UnityEngine {
 			all.Add(this);
 		}
 
-		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
@@ -141,7 +140,6 @@ namespace UnityEngine {
 		public Transform transform { get { return gameObject.transform; } }
 		public Renderer renderer { get { return gameObject.renderer; } }
 		public string tag { get { return gameObject.tag; } }
-		public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return gameObject.GetComponentInChildren<T>(); }
 	}
 
