@@ -29,7 +29,7 @@ public class AdManager : MonoBehaviour
 	
 	void Awake()
 	{
-		if (_instance == null)
+		if (_instance == null || _instance == this)
 		{
 			_instance = this;
 			DontDestroyOnLoad(this);
@@ -49,11 +49,12 @@ public class AdManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each failed load builds a new BannerView and requests again.
+	/// A failed load destroys its BannerView, and a new one is requested 30 seconds later.
 	/// </summary>
 	public void HandleAdFailedToLoad(object sender, AdFailedToLoadEventArgs args)
 	{
-		RequestBanner();
+		bannerView.Destroy();
+		LeanTween.delayedCall(gameObject, 30f, RequestBanner);
 	}
 
 	private void RequestBanner()

@@ -43,8 +43,8 @@ public class EnemyScript : MonoBehaviour {
 		LeanTween.moveLocal(body, new Vector3(0, -0.1f, 0), animTime);
 		LeanTween.rotateLocal(armRootR, new Vector3(45.0f, 0, 0), animTime);
 		LeanTween.rotateLocal(armRootL, new Vector3(-45.0f, 0, 0), animTime);
-		LeanTween.rotateLocal(legRootR, new Vector3(20.0f, 0, 0), animTime);
-		LeanTween.rotateLocal(legRootL, new Vector3(-20.0f, 0, 0), animTime).setOnComplete(OnAnimationBackward);
+		LeanTween.rotateLocal(legRootR, new Vector3(-20.0f, 0, 0), animTime);
+		LeanTween.rotateLocal(legRootL, new Vector3(20.0f, 0, 0), animTime).setOnComplete(OnAnimationBackward);
 		
 		// Runs once per full swing cycle, so the clip plays every 0.5 s.
 		if(gameManager != null && isEffectOn) {

@@ -62,6 +62,10 @@ namespace GoogleMobileAds.Api {
 				}
 			}
 		}
+
+		public void Destroy() {
+			Debug.Log("Banner destroyed: " + adUnitId);
+		}
 	}
 
 	public class InterstitialAd {

@@ -244,12 +244,17 @@ public class StageTests {
 	[Fact]
 	public void OneAdManagerOutlivesLoads() {
 		BannerView.failNextLoad = true;
-		Host.Load("Stage 1-1");
+		Application.LoadLevel("Stage 1-1");
+		Engine.Frame();
 		AdManager first = AdManager.instance;
+		Engine.Frame();
 		Host.Load("Stage 1-2");
 		Assert.Same(first, AdManager.instance);
+		Assert.Equal(1, Count("Banner destroyed"));
+		Assert.Equal(1, Count("Ad request: banner"));
+		Engine.Run(30);
+		Assert.Equal(2, Count("Ad request: banner"));
 		UnityEngine.Object.Destroy(first.gameObject);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<AdManager>());
-		Assert.Equal(2, Count("Ad request: banner"));
 	}
 }
