@@ -60,8 +60,7 @@ public class AdManager : MonoBehaviour
 	private void RequestBanner()
 	{
 		string adUnitId = "YOUR_BANNER_AD_UNIT_ID";
-		AdSize adaptiveSize = AdSize.Banner;
-		bannerView = new BannerView(adUnitId, adaptiveSize, AdPosition.Bottom);
+		bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Bottom);
 		bannerView.AdFailedToLoad += HandleAdFailedToLoad;
 		bannerView.LoadAd(createAdRequest());
 	}
