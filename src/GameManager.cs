@@ -401,9 +401,9 @@ public class GameManager : MonoBehaviour {
 		tempTime -= mins * 60;
 		int sec = (int)(tempTime);
 		tempTime -= sec;
-		int milisec = (int)(tempTime * 100.00f);
+		int hundredths = (int)(tempTime * 100.00f);
 		
-		return string.Format("{0:00}:{1:00}:{2:00}", mins, sec, milisec);
+		return string.Format("{0:00}:{1:00}:{2:00}", mins, sec, hundredths);
 	}
 
 	// Update is called once per frame
