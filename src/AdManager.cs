@@ -40,7 +40,7 @@ public class AdManager : MonoBehaviour
 			// Activate the Google Play Games platform
 			PlayGamesPlatform.Activate();
 		}
-		else if (this != _instance)
+		else
 		{
 			// A copy arriving with a reloaded scene removes itself, so the banner and Play Games
 			// setup are not repeated.
